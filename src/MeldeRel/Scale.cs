@@ -21,6 +21,7 @@ namespace MeldeRel
         private const int DefaultPort = 5001;
         private readonly SemaphoreSlim _commandLock = new SemaphoreSlim(1, 1);
         private TaskCompletionSource<string>? _pendingResponse;
+        private int _lateResponses = 0; // replies still owed to commands that timed out
         
         public string Host { get; set; } = string.Empty;
         public string Name { get; set; } = string.Empty;
@@ -57,9 +58,14 @@ namespace MeldeRel
 
         private void HandleXmlMessage(string xml)
         {
-            if(_pendingResponse != null)
+            if(_lateResponses > 0)
             {
-                _pendingResponse.TrySetResult(xml);
+                Interlocked.Decrement(ref _lateResponses);
+            }
+            else if(_pendingResponse is TaskCompletionSource<string> pending)
+            {
+                if(!pending.TrySetResult(xml) && pending.Task.IsCanceled)
+                    Interlocked.Decrement(ref _lateResponses);
                 return;
             }
             Console.WriteLine("Received untracked message:\n" + xml);
@@ -140,6 +146,7 @@ namespace MeldeRel
             if (_tcpClient.Active)
                 return;
 
+            _lateResponses = 0;
             _tcpClient.Host = Host;
             _tcpClient.Port = DefaultPort;
 
@@ -190,7 +197,7 @@ namespace MeldeRel
                 await _tcpClient.SendAsync(command+"\0");
 
                 using var cts = new CancellationTokenSource(timeout);
-                using (cts.Token.Register(() => _pendingResponse.TrySetCanceled()))
+                using (cts.Token.Register(() => { if(_pendingResponse?.TrySetCanceled() == true) Interlocked.Increment(ref _lateResponses); }))
                 {
                     try
                     {
@@ -208,6 +215,7 @@ namespace MeldeRel
             }
             finally
             {
+                _pendingResponse = null;
                 _commandLock.Release();
             }
         }

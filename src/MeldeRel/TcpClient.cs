@@ -91,8 +91,10 @@ namespace MeldeRel
             Client = new Socket(remoteAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             try
             {
-                if (Client.BeginConnect(Host, Port, null, null).AsyncWaitHandle.WaitOne(ConnectionTimeOut, true))
+                IAsyncResult connecting = Client.BeginConnect(Host, Port, null, null);
+                if (connecting.AsyncWaitHandle.WaitOne(ConnectionTimeOut, true))
                 {
+                    Client.EndConnect(connecting);
 
                     if (OnConnected != null)
                         OnConnected(this);
@@ -105,6 +107,7 @@ namespace MeldeRel
             finally
             {
                 worker = new Thread(DoWork);
+                worker.IsBackground = true;
                 worker.Start();
             }
 

@@ -127,8 +127,6 @@ namespace NetworkTester
             try
             {
                 client.Connect(info.Host, TerminalPort);
-                if (!client.Active)
-                    return "unreachable";
 
                 client.Send(DeviceCommands.GetAlias + "\0");
                 if (!answered.Wait(2000))

@@ -23,14 +23,51 @@ namespace MeldeRel.Tests
             _listener.Stop();
         }
 
+        private static byte[] Reply(string alias)
+        {
+            return Encoding.ASCII.GetBytes("<ResultOperation><Ok /><Item Name=\"Alias\" Value=\"" + alias + "\" /></ResultOperation>\0");
+        }
+
         [Fact]
-        public async Task GivesNullWhenThePeerNeverAnswers()
+        public async Task GivesNullWhenThePeerNeverAnswersAndDropsTheLateReply()
         {
             await using var scale = new Scale { Host = Address };
             await scale.ConnectAsync();
             using var peer = await _listener.AcceptTcpClientAsync();
+            NetworkStream stream = peer.GetStream();
 
             Assert.Null(await scale.SendCommandAndWaitAsync(DeviceCommands.GetAlias, 300));
+
+            Task<string?> next = scale.SendCommandAndWaitAsync(DeviceCommands.GetAlias);
+            await stream.ReadExactlyAsync(new byte[2 * (DeviceCommands.GetAlias.Length + 1)]);
+            await stream.WriteAsync(Reply("LATE"));
+            await stream.WriteAsync(Reply("NEXT"));
+            Assert.Equal("NEXT", Scale.ExtractItemValue((await next)!));
+        }
+
+        [Fact]
+        public async Task CommandsGoOnAfterAFailedSendAndANewConnection()
+        {
+            await using var scale = new Scale { Host = Address };
+            await scale.ConnectAsync();
+            using (var peer = await _listener.AcceptTcpClientAsync())
+            {
+                // This reply never comes: the new connection below must not wait for it.
+                Assert.Null(await scale.SendCommandAndWaitAsync(DeviceCommands.GetAlias, 300));
+
+                // The peer reads nothing, so this send fills the buffers and fails when the connection closes.
+                Task<string?> send = scale.SendCommandAndWaitAsync(new string(' ', 64 << 20));
+                await Task.Delay(500);
+                await scale.DisconnectAsync();
+                await Assert.ThrowsAnyAsync<Exception>(() => send);
+            }
+
+            await scale.ConnectAsync();
+            using var again = await _listener.AcceptTcpClientAsync();
+            Task<string?> reply = scale.SendCommandAndWaitAsync(DeviceCommands.GetAlias);
+            await again.GetStream().ReadExactlyAsync(new byte[DeviceCommands.GetAlias.Length + 1]).AsTask().WaitAsync(TimeSpan.FromSeconds(5));
+            await again.GetStream().WriteAsync(Reply("W"));
+            Assert.Equal("W", Scale.ExtractItemValue((await reply)!));
         }
 
         [Fact]
@@ -60,6 +97,9 @@ namespace MeldeRel.Tests
             client.OnConnected += sender => connected = true;
             client.OnDataReceived += (sender, data) => received.TrySetResult(data);
             client.OnConnectionLost += sender => lost.TrySetResult(true);
+
+            Assert.ThrowsAny<SocketException>(() => client.Connect("127.0.0.12", 5001));
+            Assert.False(connected);
 
             client.Connect(Address, 5001);
             Assert.True(connected);
