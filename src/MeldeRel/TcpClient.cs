@@ -31,7 +31,7 @@ namespace MeldeRel
         {
             get
             {
-                return Client != null && (bool)Client?.Connected;
+                return Client != null && Client.Connected;
             }
         }
 
@@ -128,8 +128,6 @@ namespace MeldeRel
 
         private void DoWork()
         {
-            string RcvMsgs = string.Empty;
-
             while (Active)
             {
                 try
@@ -150,10 +148,7 @@ namespace MeldeRel
 
                         if (numBytes > 0)
                         {
-
-                            RcvMsgs = Encoding.ASCII.GetString(buff, 0, numBytes);
-
-                            DoDataReceived(RcvMsgs);
+                            DoDataReceived(Encoding.ASCII.GetString(buff, 0, numBytes));
                         }
                     }
                     Thread.Sleep(100);
@@ -178,7 +173,7 @@ namespace MeldeRel
         {
             if (Client != null)
             {
-                if ((bool)Client?.Connected)
+                if (Client.Connected)
                 {
                     Client.Shutdown(SocketShutdown.Both);
                     Client.Close();
