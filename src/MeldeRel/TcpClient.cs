@@ -91,7 +91,7 @@ namespace MeldeRel
             Client = new Socket(remoteAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             try
             {
-                IAsyncResult connecting = Client.BeginConnect(Host, Port, null, null);
+                IAsyncResult connecting = Client.BeginConnect(remoteEP, null, null);
                 if (connecting.AsyncWaitHandle.WaitOne(ConnectionTimeOut, true))
                 {
                     Client.EndConnect(connecting);
